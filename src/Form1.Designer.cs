@@ -69,6 +69,7 @@ namespace CleanStartup
             Controls.Add(button2);
             Controls.Add(startupItemsCheckList);
             Controls.Add(button1);
+            Font = new Font("Segoe UI", 9F);
             Name = "Form1";
             Text = "Clean start-up items";
             ResizeEnd += Form1_ResizeEnd;
