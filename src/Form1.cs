@@ -72,7 +72,7 @@ public partial class Form1 : Form
             // key.ToString() gives the full path, and splitting it at the first backslash turns
             // HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Run into MainKey
             // HKEY_CURRENT_USER and a Key equal to the Run constant, which DoBackup compares
-            // against.
+            // against ignoring case, as the path may come back in another case.
             var mainKey = key.ToString().Substring(0, key.ToString().IndexOf("\\"));
             var secondKey = key.ToString().Substring(key.ToString().IndexOf("\\") + 1);
             // Position is the row just added, so it equals this item's index in _registryItems.
@@ -216,7 +216,7 @@ public partial class Form1 : Form
         regBuilder.AppendLine($"[{location}\\{RunOnce}]");
         foreach (var item in _registryItems)
         {
-            if (item.MainKey.Equals(location) && item.Key.Equals(RunOnce))
+            if (item.MainKey.Equals(location) && item.Key.Equals(RunOnce, StringComparison.OrdinalIgnoreCase))
             {
                 regBuilder.AppendLine($"\"{item.Name}\"=\"{item.GetEscapedValue()}\"");
             }
@@ -226,7 +226,7 @@ public partial class Form1 : Form
         regBuilder.AppendLine($"[{location}\\{Run}]");
         foreach (var item in _registryItems)
         {
-            if (item.MainKey.Equals(location) && item.Key.Equals(Run))
+            if (item.MainKey.Equals(location) && item.Key.Equals(Run, StringComparison.OrdinalIgnoreCase))
             {
                 regBuilder.AppendLine($"\"{item.Name}\"=\"{item.GetEscapedValue()}\"");
             }
