@@ -93,7 +93,7 @@ public partial class Form1 : Form
             MessageBox.Show("Reload the list with items");
             return;
         }
-        if (startupItemsCheckList.SelectedItems.Count == 0)
+        if (startupItemsCheckList.CheckedItems.Count == 0)
         {
             MessageBox.Show("No items selected!");
             return;
