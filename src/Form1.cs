@@ -48,7 +48,7 @@ public partial class Form1 : Form
     /// <summary>
     /// Rebuilds the list from scratch in a fixed order: machine Run, machine RunOnce, user Run,
     /// user RunOnce. OpenSubKey returns null for a missing key, which LoadItemsOfRegistryKey
-    /// ignores.
+    /// ignores; it closes each key that it reads.
     /// </summary>
     private void button1_Click(object sender, EventArgs e)
     {
@@ -78,6 +78,7 @@ public partial class Form1 : Form
             // Position is the row just added, so it equals this item's index in _registryItems.
             _registryItems.Add(new RegistryItem { MainKey = mainKey, Key = secondKey, Name = itemName, Value = value, Position = startupItemsCheckList.Items.Count - 1 });
         }
+        key.Close();
     }
 
     private void Form1_ResizeEnd(object sender, EventArgs e)
@@ -115,7 +116,7 @@ public partial class Form1 : Form
         var index = 0;
         foreach (var items in startupItemsCheckList.Items)
         {
-            if (!startupItemsCheckList.CheckedItems.Contains(items))
+            if (!startupItemsCheckList.GetItemChecked(index))
             {
                 index++;
                 continue;
@@ -126,7 +127,7 @@ public partial class Form1 : Form
             {
                 if (registryPosition.MainKey == CurrentUser)
                 {
-                    var currentUserKey = Registry.CurrentUser.OpenSubKey(registryPosition.Key, true);
+                    using var currentUserKey = Registry.CurrentUser.OpenSubKey(registryPosition.Key, true);
                     // A failed delete ends the whole run: values already deleted stay deleted, and
                     // later checked rows are left untouched.
                     try
@@ -143,7 +144,7 @@ public partial class Form1 : Form
                 {
                     try
                     {
-                        var localMachineKey = Registry.LocalMachine.OpenSubKey(registryPosition.Key, true);
+                        using var localMachineKey = Registry.LocalMachine.OpenSubKey(registryPosition.Key, true);
                         localMachineKey.DeleteValue(registryPosition.Name);
                     }
                     catch (Exception ex)
@@ -167,7 +168,7 @@ public partial class Form1 : Form
         var index = 0;
         foreach (var items in startupItemsCheckList.Items)
         {
-            if (!startupItemsCheckList.CheckedItems.Contains(items))
+            if (!startupItemsCheckList.GetItemChecked(index))
             {
                 index++;
                 continue;
