@@ -122,34 +122,34 @@ public partial class Form1 : Form
                 continue;
             }
 
-            var registryPosition = _registryItems[index];
-            if (registryPosition is not null)
+            var registryItem = _registryItems[index];
+            if (registryItem is not null)
             {
-                if (registryPosition.MainKey == CurrentUser)
+                if (registryItem.MainKey == CurrentUser)
                 {
-                    using var currentUserKey = Registry.CurrentUser.OpenSubKey(registryPosition.Key, true);
+                    using var currentUserKey = Registry.CurrentUser.OpenSubKey(registryItem.Key, true);
                     // A failed delete ends the whole run: values already deleted stay deleted, and
                     // later checked rows are left untouched.
                     try
                     {
-                        currentUserKey.DeleteValue(registryPosition.Name);
+                        currentUserKey.DeleteValue(registryItem.Name);
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show($"Could not delete {CurrentUser}\\{registryPosition.Key}, item {registryPosition.Name}.\r\nError message: {ex.Message}");
+                        MessageBox.Show($"Could not delete {CurrentUser}\\{registryItem.Key}, item {registryItem.Name}.\r\nError message: {ex.Message}");
                         return;
                     }
                 }
-                else if (registryPosition.MainKey == LocalMachine)
+                else if (registryItem.MainKey == LocalMachine)
                 {
                     try
                     {
-                        using var localMachineKey = Registry.LocalMachine.OpenSubKey(registryPosition.Key, true);
-                        localMachineKey.DeleteValue(registryPosition.Name);
+                        using var localMachineKey = Registry.LocalMachine.OpenSubKey(registryItem.Key, true);
+                        localMachineKey.DeleteValue(registryItem.Name);
                     }
                     catch (Exception ex)
                     { 
-                        MessageBox.Show($"Could not delete {LocalMachine}\\{registryPosition.Key}, item {registryPosition.Name}.\r\nError message: {ex.Message}");
+                        MessageBox.Show($"Could not delete {LocalMachine}\\{registryItem.Key}, item {registryItem.Name}.\r\nError message: {ex.Message}");
                         return;
                     }
                 }
@@ -174,8 +174,8 @@ public partial class Form1 : Form
                 continue;
             }
 
-            var registryPosition = _registryItems[index];
-            if (registryPosition.MainKey == location)
+            var registryItem = _registryItems[index];
+            if (registryItem.MainKey == location)
             {
                 return true;
             }
