@@ -2,7 +2,7 @@
  * Lists the values under the Run and RunOnce keys of the local machine and current user hives in a
  * checked list, and deletes the checked ones from the registry. Loading fills the list and
  * _registryItems in step, so a row's position in the list is its index in _registryItems; the
- * delete handler and BackupRegistryLocation both depend on that. Before anything is deleted, each
+ * delete handler and HasCheckedItemIn both depend on that. Before anything is deleted, each
  * hive that has a checked entry is exported to a timestamped .reg file. If an export fails, the
  * run stops before any value is removed.
  */
@@ -100,13 +100,13 @@ public partial class Form1 : Form
             return;
         }
         // Both hives are backed up before any deletion. A hive with no checked entry is skipped,
-        // because && stops when BackupRegistryLocation returns false.
-        if (BackupRegistryLocation(LocalMachine) && !DoBackup(LocalMachine))
+        // because && stops when HasCheckedItemIn returns false.
+        if (HasCheckedItemIn(LocalMachine) && !DoBackup(LocalMachine))
         {
             MessageBox.Show($"Back-up of {LocalMachine} failed. No changes made.");
             return;
         }
-        if (BackupRegistryLocation(CurrentUser) && !DoBackup(CurrentUser))
+        if (HasCheckedItemIn(CurrentUser) && !DoBackup(CurrentUser))
         {
             MessageBox.Show($"Back-up of {CurrentUser} failed. No changes made.");
             return;
@@ -163,7 +163,7 @@ public partial class Form1 : Form
     /// Walks the rows with the same index pairing as the delete loop. It returns true at the first
     /// checked row whose entry belongs to the given hive, and false if none does.
     /// </summary>
-    private bool BackupRegistryLocation(string location)
+    private bool HasCheckedItemIn(string location)
     {
         var index = 0;
         foreach (var items in startupItemsCheckList.Items)
