@@ -191,12 +191,12 @@ public partial class Form1 : Form
     /// </summary>
     private bool DoBackup(string location)
     {
-        var currentDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        if (string.IsNullOrEmpty(currentDirectory))
+        var appDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        if (string.IsNullOrEmpty(appDataFolder))
         {
             return false;
         }
-        var backupFolder = Path.Combine(currentDirectory, "WinRegistryBackupForCleaning");
+        var backupFolder = Path.Combine(appDataFolder, "WinRegistryBackupForCleaning");
         if (!Directory.Exists(backupFolder))
         {
             Directory.CreateDirectory(backupFolder);
