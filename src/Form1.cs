@@ -74,9 +74,9 @@ public partial class Form1 : Form
             // HKEY_CURRENT_USER and a Key equal to the Run constant, which DoBackup compares
             // against ignoring case, as the path may come back in another case.
             var mainKey = key.ToString().Substring(0, key.ToString().IndexOf("\\"));
-            var secondKey = key.ToString().Substring(key.ToString().IndexOf("\\") + 1);
+            var subKey = key.ToString().Substring(key.ToString().IndexOf("\\") + 1);
             // Position is the row just added, so it equals this item's index in _registryItems.
-            _registryItems.Add(new RegistryItem { MainKey = mainKey, Key = secondKey, Name = itemName, Value = value, Position = startupItemsCheckList.Items.Count - 1 });
+            _registryItems.Add(new RegistryItem { MainKey = mainKey, Key = subKey, Name = itemName, Value = value, Position = startupItemsCheckList.Items.Count - 1 });
         }
         key.Close();
     }
